@@ -1,0 +1,13 @@
+namespace GaltaZo.Duplicates
+{
+	/// <summary>
+	/// Outcome of choosing among several duplicate hits.
+	/// </summary>
+	public enum SelectFromMultipleHitsResult
+	{
+		none,
+		useSelected,
+		createNew,
+		cancel
+	}
+}
