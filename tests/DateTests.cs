@@ -16,5 +16,17 @@ namespace GaltaZo.Tests
 			Assert.Equal ("2021-03-05", new DateTime (2021, 3, 5).ToXsdDate ());
 			Assert.Equal (0, log.Count);
 		}
+
+		[Theory]
+		[InlineData (" ")]
+		[InlineData ("2020-March-07")]
+		[InlineData ("2020-13-07")]
+		public void RejectsEmptyTextNonNumbersAndOutOfRangeParts (string text)
+		{
+			Log log = new Log ();
+			Assert.False (text.TryParseXsdDate (out DateTime date, log));
+			Assert.Equal (DateTime.MinValue, date);
+			Assert.True (log.Count > 0);
+		}
 	}
 }
