@@ -44,6 +44,16 @@ namespace GaltaZo.Tests
 		}
 
 		[Fact]
+		public void SkipsADomainThatIsABlankNode ()
+		{
+			string ontology = Rdf.File ("mbo:code a owl:FunctionalProperty ; rdfs:domain [ owl:unionOf (mbo:Person mbo:Band) ] , mbo:Person .\n");
+			CompatibleTypes types = new CompatibleTypes (new List<string> { ontology }, new Log ());
+
+			Assert.Equal (Rdf.Node ("Person"), Assert.Single (types.TypesWithFunctionalProperties.Keys));
+			Assert.Equal (Rdf.Node ("code"), Assert.Single (types.TypesWithFunctionalProperties [Rdf.Node ("Person")]));
+		}
+
+		[Fact]
 		public void LogsAndSkipsAnOntologyThatFailsToLoad ()
 		{
 			Log log = new Log ();

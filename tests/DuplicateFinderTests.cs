@@ -70,6 +70,27 @@ namespace GaltaZo.Tests
 		}
 
 		[Fact]
+		public void FindsASubjectWhoseStatementsStandApart ()
+		{
+			Log log = new Log ();
+			var hits = Find ("res:ada a mbo:Person ; rdfs:label \"Ada\" .",
+				"new:ada a mbo:Person .\nnew:ada rdfs:label \"Ada\" .", log);
+			Assert.Equal ("http://example.org/store/ada", Found (hits) ["http://example.org/new/ada"]);
+		}
+
+		[Fact]
+		public void BlankNodesInTheStoreAreNeitherCandidatesNorParents ()
+		{
+			Log log = new Log ();
+			var hits = Find ("res:ada a mbo:Person ; rdfs:label \"Ada\" .\n"
+				+ "[] a mbo:Event ; rdfs:label \"Gig\" ; mbo:performer res:ada .",
+				"new:ada a mbo:Person ; rdfs:label \"Ada\" .\n"
+				+ "new:gig a mbo:Event ; rdfs:label \"Gig\" ; mbo:performer new:ada .", log);
+			Assert.Empty (hits);
+			Assert.Equal (0, log.Count);
+		}
+
+		[Fact]
 		public void ABlankSubjectCancelsTheSearch ()
 		{
 			Log log = new Log ();
@@ -77,6 +98,12 @@ namespace GaltaZo.Tests
 			Assert.Null (hits);
 			Assert.True (log.IsCancel);
 			Assert.Equal (1, log.Count);
+
+			// The blank node is met first as the parent of a subject that has a candidate.
+			log = new Log ();
+			hits = Find ("res:ada a mbo:Person ; rdfs:label \"Ada\" .", "new:ada a mbo:Person ; rdfs:label \"Ada\" .\n[] a mbo:Event ; mbo:performer new:ada .", log);
+			Assert.Null (hits);
+			Assert.True (log.IsCancel);
 		}
 	}
 }

@@ -110,11 +110,11 @@ namespace GaltaZo.DataTypes
 			if (triplesOfSubject == null || triplesOfSubject.Count == 0)
                 	throw new Exception ("List of triples to create an instance of GaltaZo.Duplicates.DuplicateFinderUriRepresentation can't be empty");
         
-			// Subject identity is checked by reference, so triples must share the very same
-			// subject node instance, not just an equal URI.
+			// Subjects are compared by node equality, so equal nodes from separate statements
+			// count as one subject.
 			IUriNode subject = triplesOfSubject[0].Subject as IUriNode;
 			foreach (Triple t in triplesOfSubject) {
-				if ((object)t.Subject != (object)subject)
+				if (!t.Subject.Equals (subject))
 					throw new Exception ("All triples to create an instance of GaltaZo.Duplicates.DuplicateFinderUriRepresentation have to have the same subject.");
 			}
 			this.Uri = subject;

@@ -130,6 +130,8 @@ namespace GaltaZo.Duplicates
                 foreach (var tripleDomain in OntologyGraph.GetTriplesWithSubjectPredicate(triple.Subject, OntologyGraph.CreateUriNode("rdfs:domain")))
                 {
                     IUriNode type = tripleDomain.Object as IUriNode;
+                    // A blank domain, such as an anonymous union class, names no type to key on.
+                    if (type == null) continue;
                     if (result.ContainsKey(type))
                     {
                         int position = result[type].BinarySearch(triple.Subject as IUriNode);

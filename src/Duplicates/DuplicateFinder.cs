@@ -240,6 +240,8 @@ namespace GaltaZo.Duplicates
                     {
 
                         IUriNode preTouple = sr["uri"] as IUriNode;
+                        // A blank node cannot be read back from the store and is no candidate.
+                        if (preTouple == null) continue;
                         // Keeps the list sorted and free of duplicates; BinarySearch returns the
                         // bitwise complement of the insert position when the node is missing.
                         int pos = preTouples.BinarySearch(preTouple);
@@ -287,6 +289,8 @@ namespace GaltaZo.Duplicates
 
             foreach (Triple t in graph2Insert.GetTriplesWithObject(currentNode.Uri))
             {
+                // A blank parent cancels the run when ExecuteNoResolve reaches it as a subject.
+                if (!(t.Subject is IUriNode)) continue;
                 List<Triple> tripleList = graph2Insert.GetTriplesWithSubject(t.Subject).ToList<Triple>();
                 UriRepresentation ur = new UriRepresentation(tripleList, _compatibleTypes.TypesWithFunctionalProperties, _compatibleTypes.TypesWithInverseFunctionalProperties);
                 _parents.Add(ur);
@@ -301,6 +305,8 @@ namespace GaltaZo.Duplicates
                 String q = "select * from <" + graphIri + "> where { ?subject ?predicate " + candidate.Uri.AsSparqlQueryItem(false) + " }";
                 foreach (SparqlResult sr in target.QueryWithResultSet(q, log))
                 {
+                    // Blank parents in the store cannot be read back, so they match nothing.
+                    if (!(sr["subject"] is IUriNode)) continue;
                     UriRepresentation ur = CreateDuplicateFinderUriRepresentation(sr["subject"] as IUriNode, target, graphIri, log);
                     _candidateParents.Add(ur);
                 }
@@ -431,7 +437,7 @@ namespace GaltaZo.Duplicates
             IUriNode uri = triplesOfSubject[0].Subject as IUriNode;
 
             foreach (Triple t in triplesOfSubject)
-                if (!ReferenceEquals(t.Subject, uri))
+                if (!t.Subject.Equals(uri))
                     throw new Exception("All triples to create an instance of GaltaZo.Duplicates.DuplicateFinderUriRepresentation have to have the same subject.");
 
             // The same node returns the cached representation, which keeps the reference
