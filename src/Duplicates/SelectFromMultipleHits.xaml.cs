@@ -81,8 +81,8 @@ namespace GaltaZo.Duplicates
             if (_hitlist == null)
             {
                 _hitlist = new List<UriRepresentation>();
-                // The ListView is bound to this list instance, so later additions to it are not
-                // shown until the binding is refreshed.
+                // The ListView is bound to this plain list, which raises no change events, so
+                // its items are refreshed after each addition below.
                 ListView_PossibleHits.DataContext = _hitlist;
             }
 
@@ -91,6 +91,7 @@ namespace GaltaZo.Duplicates
 
             UriRepresentation ur = new UriRepresentation(triples, functionalProperties, inverseFunctionalProperties);
             _hitlist.Add(ur);
+            ListView_PossibleHits.Items.Refresh();
 
             _source = source;
             InitDisplay(log);
@@ -168,7 +169,7 @@ namespace GaltaZo.Duplicates
             if (un != null)
             {
                 foreach (Triple t in _ontologyGraph.GetTriplesWithSubjectPredicate(un, _ontologyGraph.CreateUriNode("rdfs:label")))
-                    result = t.Object.Value() + ", ";
+                    result += t.Object.Value() + ", ";
                 if (result.Length > 1)
                     result = result.Substring(0, result.Length - 2);
                 else
@@ -177,12 +178,12 @@ namespace GaltaZo.Duplicates
                     // node's own graph.
                     List<INode> labels = Read.AllObjectsOfPredicate(_graphIri, un, _ontologyGraph.CreateUriNode("rdfs:label"), _sparqlQueryHandler, log);
                     foreach (INode ln2 in labels)
-                        result = ln2.Value() + ", ";
+                        result += ln2.Value() + ", ";
                     if (result.Length > 1) result = result.Substring(0, result.Length - 2);
                     else
                     {
                         foreach (Triple t in un.Graph.GetTriplesWithSubjectPredicate(un, un.Graph.CreateUriNode("rdfs:label")))
-                            result = t.Object.Value() + ", ";
+                            result += t.Object.Value() + ", ";
                         if (result.Length > 1) result = result.Substring(0, result.Length - 2);
                         else result = "no labels found.";
                     }
