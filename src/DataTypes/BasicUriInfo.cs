@@ -99,8 +99,8 @@ namespace GaltaZo.DataTypes
 		}
 
 		/// <summary>
-		/// Only the first entry per predicate is read; objects of the wrong node kind are added as
-		/// null through the as casts.
+		/// Only the first entry per predicate is read; a type of the wrong node kind is added as
+		/// null through the as cast, and labels and comments that are not literals are left out.
 		/// </summary>
 		public BasicUriInfo (UriWithData uriWithData) : this (uriWithData.Uri)
 		{
@@ -113,13 +113,15 @@ namespace GaltaZo.DataTypes
 			PredicatesWithData labelPredicate = uriWithData.Predicates.FirstOrDefault (p => p.Predicate.Value () == "http://www.w3.org/2000/01/rdf-schema#label");
 			if (labelPredicate != null) {
 				foreach (INode foundLabel in labelPredicate.Objects) {
-					_labels.Add (foundLabel as ILiteralNode);
+					if (foundLabel is ILiteralNode)
+						_labels.Add (foundLabel as ILiteralNode);
 				}
 			}
 			PredicatesWithData commentPredicate = uriWithData.Predicates.FirstOrDefault (p => p.Predicate.Value () == "http://www.w3.org/2000/01/rdf-schema#comment");
 			if (commentPredicate != null) {
 				foreach (INode foundComment in commentPredicate.Objects) {
-					_comments.Add (foundComment as ILiteralNode);
+					if (foundComment is ILiteralNode)
+						_comments.Add (foundComment as ILiteralNode);
 				}
 			}
 		}

@@ -16,6 +16,7 @@ namespace GaltaZo.DataTypes
 		[DataMember]
 		public IUriNode Predicate {
 			get { return _predicate; }
+			private set { _predicate = value; }
 		}
 
 		[DataMember]
@@ -33,6 +34,7 @@ namespace GaltaZo.DataTypes
 		[DataMember]
 		public List<INode> Objects {
 			get { return _objects; }
+			private set { _objects = value; }
 		}
 
 

@@ -92,7 +92,7 @@ namespace GaltaZo.DataTypes
 
 				StringBuilder sb = new StringBuilder ();
 				foreach (IUriNode u in Types) {
-					sb.Append (u.Uri.Segments [u.Uri.Segments.Length - 1] + ", ");
+					sb.Append ((u.Uri.Fragment.Length > 1 ? u.Uri.Fragment.Substring (1) : u.Uri.Segments [u.Uri.Segments.Length - 1]) + ", ");
 				}
 				string retVal = sb.ToString ();
 				if (retVal.Length >= 2)
@@ -151,11 +151,11 @@ namespace GaltaZo.DataTypes
 						}
 					}
 				}
-				// A label or comment that is not a literal is passed on as null.
-				if (predicate.Uri.ToString () == "http://www.w3.org/2000/01/rdf-schema#label") {
+				// A label or comment that is not a literal is left out of the labels and comments.
+				if (predicate.Uri.ToString () == "http://www.w3.org/2000/01/rdf-schema#label" && t.Object is ILiteralNode) {
 					AddLabel (t.Object as ILiteralNode);
 				}
-				if (predicate.Uri.ToString () == "http://www.w3.org/2000/01/rdf-schema#comment") {
+				if (predicate.Uri.ToString () == "http://www.w3.org/2000/01/rdf-schema#comment" && t.Object is ILiteralNode) {
 					AddComment (t.Object as ILiteralNode);
 				}
 

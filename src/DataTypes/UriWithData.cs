@@ -15,11 +15,13 @@ namespace GaltaZo.DataTypes
 		[DataMember]
 		public IUriNode Uri {
 			get { return _uri; }
+			private set { _uri = value; }
 		}
 
 		[DataMember]
 		public List<PredicatesWithData> Predicates {
 			get { return _predicates; }
+			private set { _predicates = value; }
 		}
 
 		public UriWithData (IUriNode uri)
