@@ -91,6 +91,16 @@ namespace GaltaZo.Tests
 		}
 
 		[Fact]
+		public void SearchesNoClassThatIsABlankNode ()
+		{
+			Log log = new Log ();
+			DuplicateFinder finder = new DuplicateFinder (new List<string> { Rdf.File ("mbo:Person rdfs:subClassOf [ a owl:Restriction ; owl:onProperty mbo:email ; owl:maxCardinality 1 ] .") }, log);
+			var hits = finder.ExecuteNoResolve (Rdf.Parse ("new:ada a mbo:Person ; rdfs:label \"Ada\" ."),
+				new InMemoryQueryHandler (Rdf.File ("res:ada a mbo:Person ; rdfs:label \"Ada\" ."), Rdf.GraphIri), Rdf.GraphIri, false, log);
+			Assert.Equal ("http://example.org/store/ada", Found (hits) ["http://example.org/new/ada"]);
+		}
+
+		[Fact]
 		public void ABlankSubjectCancelsTheSearch ()
 		{
 			Log log = new Log ();

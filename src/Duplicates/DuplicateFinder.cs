@@ -221,6 +221,8 @@ namespace GaltaZo.Duplicates
             List<OntologyClass> types = _compatibleTypes.Get(currentElement.Types);
             foreach (OntologyClass type in types)
             {
+                // A blank class, such as an owl:Restriction, names no type to search under.
+                if (!(type.Resource is IUriNode)) continue;
                 List<IUriNode> preTouples = null;
                 if (uri4TypeCache.ContainsKey(type.Resource as IUriNode))
                 {
