@@ -17,9 +17,9 @@ namespace GaltaZo.Tests
 			return hits.ToDictionary (h => h.Key.Uri.ToString (), h => string.Join (" ", h.Value.Select (c => c.Uri.ToString ())));
 		}
 
-		private static Dictionary<UriRepresentation, List<UriRepresentation>> Find (string store, string newData, Log log)
+		private static Dictionary<UriRepresentation, List<UriRepresentation>> Find (string store, string newData, Log log, string ontologyFile = null)
 		{
-			DuplicateFinder finder = new DuplicateFinder (new List<string> { Rdf.Sample ("ontology.ttl") }, log);
+			DuplicateFinder finder = new DuplicateFinder (new List<string> { ontologyFile ?? Rdf.Sample ("ontology.ttl") }, log);
 			return finder.ExecuteNoResolve (Rdf.Parse (newData), new InMemoryQueryHandler (Rdf.File (store), Rdf.GraphIri), Rdf.GraphIri, false, log);
 		}
 
@@ -94,9 +94,8 @@ namespace GaltaZo.Tests
 		public void SearchesNoClassThatIsABlankNode ()
 		{
 			Log log = new Log ();
-			DuplicateFinder finder = new DuplicateFinder (new List<string> { Rdf.File ("mbo:Person rdfs:subClassOf [ a owl:Restriction ; owl:onProperty mbo:email ; owl:maxCardinality 1 ] .") }, log);
-			var hits = finder.ExecuteNoResolve (Rdf.Parse ("new:ada a mbo:Person ; rdfs:label \"Ada\" ."),
-				new InMemoryQueryHandler (Rdf.File ("res:ada a mbo:Person ; rdfs:label \"Ada\" ."), Rdf.GraphIri), Rdf.GraphIri, false, log);
+			var hits = Find ("res:ada a mbo:Person ; rdfs:label \"Ada\" .", "new:ada a mbo:Person ; rdfs:label \"Ada\" .", log,
+				Rdf.File ("mbo:Person rdfs:subClassOf [ a owl:Restriction ; owl:onProperty mbo:email ; owl:maxCardinality 1 ] ."));
 			Assert.Equal ("http://example.org/store/ada", Found (hits) ["http://example.org/new/ada"]);
 		}
 
