@@ -12,7 +12,7 @@ namespace GaltaZo.Converter
 		/// </summary>
 		public static bool TryParseXsdDate (this string xsdDateString, out DateTime target, Log log)
 		{
-			bool retVal = false;
+			bool parseError = false;
 
 			// Empty or whitespace input sets target to DateTime.MinValue and returns false.
 			if (string.IsNullOrWhiteSpace (xsdDateString)) {
@@ -26,15 +26,13 @@ namespace GaltaZo.Converter
 				int year;
 				if (!int.TryParse (dateParts [0], out year)) {
 					log.Add ("Error trying to convert the year-part [" + dateParts [0] + "] of the date [" + xsdDateString + "] to a number. Unable to convert to DateTime.");
-					// Here retVal marks a parse error, not success; the date is built only when it
-					// stays false.
-					retVal = true;
+					parseError = true;
 				}
 
 				int month;
 				if (!int.TryParse (dateParts [1], out month)) {
 					log.Add ("Error trying to convert the month-part [" + dateParts [1] + "] of the date [" + xsdDateString + "] to a number. Unable to convert to DateTime.");
-					retVal = true;
+					parseError = true;
 				}
 
 				//Remove timezone
@@ -42,10 +40,10 @@ namespace GaltaZo.Converter
 				int day;
 				if (!int.TryParse (daySplit [0], out day)) {
 					log.Add ("Error trying to convert the day-part [" + daySplit [0] + "] of the date [" + xsdDateString + "] to a number. Unable to convert to DateTime.");
-					retVal = true;
+					parseError = true;
 				}
 
-				if (!retVal) {
+				if (!parseError) {
 					try {
 						// Out-of-range values, for example month 13, throw here and lead to false.
 						target = new DateTime (year, month, day);

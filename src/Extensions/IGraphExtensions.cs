@@ -121,16 +121,10 @@ namespace GaltaZo.Extensions
         public static void SaveAsTurtle(this IGraph graph, string fileName)
         {
             CompressingTurtleWriter writer = new CompressingTurtleWriter(TurtleSyntax.W3C);
-            if (writer != null)
-            {
-                writer.PrettyPrintMode = true;
-            }
-            if (writer != null)
-            {
-                // Compression level 10 lets the writer use its most compact Turtle forms such as
-                // prefixed names and collapsed lists.
-                writer.CompressionLevel = 10;
-            }
+            writer.PrettyPrintMode = true;
+            // The high compression level lets the writer use its most compact Turtle forms such as
+            // prefixed names and collapsed lists.
+            writer.CompressionLevel = WriterCompressionLevel.High;
             writer.Save(graph, fileName);
         }
     }
