@@ -51,24 +51,24 @@ namespace GaltaZo.Duplicates
             bool askUserWhenOneDuplicateFound,
             Log log)
         {
-            Dictionary<UriRepresentation, List<UriRepresentation>> tmpList =
+            Dictionary<UriRepresentation, List<UriRepresentation>> candidatesBySubject =
                 ExecuteNoResolve(graph2Insert, target, graphIri, askUserWhenOneDuplicateFound, log);
-            if (tmpList == null) return null;
+            if (candidatesBySubject == null) return null;
 
             Dictionary<IUriNode, IUriNode> replacementList = new Dictionary<IUriNode, IUriNode>();
-            foreach (UriRepresentation key in tmpList.Keys)
+            foreach (UriRepresentation key in candidatesBySubject.Keys)
             {
 
                 // A dialog is needed when several candidates exist, or when exactly one exists and
                 // the caller asked to confirm single hits. The non-short-circuit & gives the same
                 // result as && here because both operands are plain bools.
-                if (tmpList[key].Count == 1 & askUserWhenOneDuplicateFound
-                    || tmpList[key].Count > 1)
+                if (candidatesBySubject[key].Count == 1 & askUserWhenOneDuplicateFound
+                    || candidatesBySubject[key].Count > 1)
                 {
 
                     // An exact copy is reused without asking, so the dialog only appears when some
                     // property differs.
-                    UriRepresentation match = Check4CompleteCopy(key, tmpList[key], log);
+                    UriRepresentation match = Check4CompleteCopy(key, candidatesBySubject[key], log);
                     if (match != null)
                     {
                         replacementList.Add(key.Uri, match.Uri);
@@ -82,7 +82,7 @@ namespace GaltaZo.Duplicates
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         SelectFromMultipleHits selector = new SelectFromMultipleHits(target, graphIri, _compatibleTypes.OntologyGraph);
-                        selector.Init(tmpList[key], key, log);
+                        selector.Init(candidatesBySubject[key], key, log);
                         selector.ShowDialog();
                         if (selector.Result == SelectFromMultipleHitsResult.useSelected)
                         {
@@ -114,9 +114,9 @@ namespace GaltaZo.Duplicates
 
                 // A single candidate with no confirmation requested is taken as the match without
                 // comparing properties.
-                if (tmpList[key].Count == 1 && !askUserWhenOneDuplicateFound)
+                if (candidatesBySubject[key].Count == 1 && !askUserWhenOneDuplicateFound)
                 {
-                    IUriNode newNode = tmpList[key][0].Uri.CopyNode(graph2Insert, false) as IUriNode;
+                    IUriNode newNode = candidatesBySubject[key][0].Uri.CopyNode(graph2Insert, false) as IUriNode;
                     if (newNode == null)
                     {
                         log.Add("Error transforming the duplicated node. Can't add information to you data");
@@ -153,7 +153,7 @@ namespace GaltaZo.Duplicates
             {
                 if (log.IsCancel) return null;
 
-                // 1.3.1. Vor.: node ist UriNode
+                // Vor.: node ist UriNode
 
                 List<Triple> triples = graph2Insert.GetTriplesWithSubject(node).ToList<Triple>();
                 // Nodes that occur only as objects have no triples as subject and are not checked.
@@ -170,7 +170,7 @@ namespace GaltaZo.Duplicates
 
                 UriRepresentation currentElement = CreateDuplicateFinderUriRepresentation(triples);
 
-                // 1.3.2. Suche nach allen Elementen, welche den gleichen Typ haben wie node
+                // Suche nach allen Elementen, welche den gleichen Typ haben wie node
                 List<UriRepresentation> candidates = Check4Candidates(target, graphIri, currentElement, uri4TypeCache, log);
                 // Parents are checked against the result built so far, so a parent that was
                 // processed earlier is matched through its own candidate list.
@@ -223,10 +223,10 @@ namespace GaltaZo.Duplicates
             {
                 // A blank class, such as an owl:Restriction, names no type to search under.
                 if (!(type.Resource is IUriNode)) continue;
-                List<IUriNode> preTouples = null;
+                List<IUriNode> nodesOfType = null;
                 if (uri4TypeCache.ContainsKey(type.Resource as IUriNode))
                 {
-                    preTouples = uri4TypeCache[type.Resource as IUriNode];
+                    nodesOfType = uri4TypeCache[type.Resource as IUriNode];
                 }
                 else
                 {
@@ -236,26 +236,26 @@ namespace GaltaZo.Duplicates
                     string query4Candidates = command.ToString();
                     SparqlResultSet resultSet = target.QueryWithResultSet(query4Candidates, log);
 
-                    preTouples = new List<IUriNode>();
+                    nodesOfType = new List<IUriNode>();
 
                     foreach (SparqlResult sr in resultSet)
                     {
 
-                        IUriNode preTouple = sr["uri"] as IUriNode;
+                        IUriNode nodeOfType = sr["uri"] as IUriNode;
                         // A blank node cannot be read back from the store and is no candidate.
-                        if (preTouple == null) continue;
+                        if (nodeOfType == null) continue;
                         // Keeps the list sorted and free of duplicates; BinarySearch returns the
                         // bitwise complement of the insert position when the node is missing.
-                        int pos = preTouples.BinarySearch(preTouple);
-                        if (pos < 0) preTouples.Insert(~pos, preTouple);
+                        int pos = nodesOfType.BinarySearch(nodeOfType);
+                        if (pos < 0) nodesOfType.Insert(~pos, nodeOfType);
                     }
 
-                    uri4TypeCache.Add(type.Resource as IUriNode, preTouples);
+                    uri4TypeCache.Add(type.Resource as IUriNode, nodesOfType);
                 }
 
-                foreach (IUriNode preTouple in preTouples)
+                foreach (IUriNode nodeOfType in nodesOfType)
                 {
-                    UriRepresentation candidate = CreateDuplicateFinderUriRepresentation(preTouple, target, graphIri, log);
+                    UriRepresentation candidate = CreateDuplicateFinderUriRepresentation(nodeOfType, target, graphIri, log);
                     if (PossibleDuplicate(currentElement, candidate, log))
                     {
                         bool duplicate = false;
@@ -287,7 +287,7 @@ namespace GaltaZo.Duplicates
             Dictionary<UriRepresentation, List<UriRepresentation>> replacementList,
             Log log)
         {
-            List<UriRepresentation> _parents = new List<UriRepresentation>(); // has currentNode as object-Uri
+            List<UriRepresentation> parents = new List<UriRepresentation>(); // has currentNode as object-Uri
 
             foreach (Triple t in graph2Insert.GetTriplesWithObject(currentNode.Uri))
             {
@@ -295,28 +295,28 @@ namespace GaltaZo.Duplicates
                 if (!(t.Subject is IUriNode)) continue;
                 List<Triple> tripleList = graph2Insert.GetTriplesWithSubject(t.Subject).ToList<Triple>();
                 UriRepresentation ur = new UriRepresentation(tripleList, _compatibleTypes.TypesWithFunctionalProperties, _compatibleTypes.TypesWithInverseFunctionalProperties);
-                _parents.Add(ur);
+                parents.Add(ur);
             }
 
             List<UriRepresentation> cans2Delete = new List<UriRepresentation>();
             foreach (UriRepresentation candidate in candidates)
             {
                 bool failure = true;
-                List<UriRepresentation> _candidateParents = new List<UriRepresentation>(); // has candidate as object-Uri
-                // 1.3.2.1.1.1. Suche nach Knoten mit Objekt candidate im Data-Graph
+                List<UriRepresentation> candidateParents = new List<UriRepresentation>(); // has candidate as object-Uri
+                // Suche nach Knoten mit Objekt candidate im Data-Graph
                 String q = "select * from <" + graphIri + "> where { ?subject ?predicate " + candidate.Uri.AsSparqlQueryItem(false) + " }";
                 foreach (SparqlResult sr in target.QueryWithResultSet(q, log))
                 {
                     // Blank parents in the store cannot be read back, so they match nothing.
                     if (!(sr["subject"] is IUriNode)) continue;
                     UriRepresentation ur = CreateDuplicateFinderUriRepresentation(sr["subject"] as IUriNode, target, graphIri, log);
-                    _candidateParents.Add(ur);
+                    candidateParents.Add(ur);
                 }
 
-                foreach (UriRepresentation par in _parents) // for each parent of current node
+                foreach (UriRepresentation par in parents) // for each parent of current node
                 {
                     bool hit = false;
-                    foreach (UriRepresentation cpar in _candidateParents)
+                    foreach (UriRepresentation cpar in candidateParents)
                     {
                         // A parent with an entry in the result is matched by reference against its
                         // listed candidates; this relies on the cached representations being the
