@@ -175,7 +175,7 @@ namespace GaltaZo.Duplicates
             List<OntologyClass> results = new List<OntologyClass>();
             List<OntologyClass> temporary = new List<OntologyClass>();
 
-            //step 1: take all classes that have disjoint classes and add the disjoint classes and their subclasses
+            // take all classes that have disjoint classes and add the disjoint classes and their subclasses
             foreach (OntologyClass disjointClass in theClass.DisjointClasses)
             {
                 if (!temporary.Contains(disjointClass))
@@ -207,11 +207,11 @@ namespace GaltaZo.Duplicates
                 }
             }
 
-            // The snapshot is iterated because step 2 adds to temporary, and changing a list while
-            // enumerating it would throw.
+            // The snapshot is iterated because the loop below adds to temporary, and changing a list
+            // while enumerating it would throw.
             List<OntologyClass> localCopy = temporary.ToList();
 
-            //step 2: Look for subclasses of the subclasses identified in Step 1
+            // Look for subclasses of the subclasses identified above
             foreach (OntologyClass temporaryClass in localCopy)
             {
                 foreach (OntologyClass temporarySubClass in temporaryClass.SubClasses)
@@ -225,7 +225,7 @@ namespace GaltaZo.Duplicates
             if (includeSelf)
                 results.Add(theClass);
 
-            //step 4: Look for subclasses of the main class
+            // Look for subclasses of the main class
             if (!theClass.IsTopClass)
             {
                 foreach (OntologyClass superClass in theClass.SuperClasses)

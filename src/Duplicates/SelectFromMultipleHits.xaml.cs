@@ -207,11 +207,11 @@ namespace GaltaZo.Duplicates
             // the same rule Check4CompleteCopy uses to reject an exact copy.
             if (UCE != null && (string.IsNullOrWhiteSpace(UCE.ObjectSource) || string.IsNullOrWhiteSpace(UCE.ObjectTarget)))
             {
-                e.Row.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(255, 160, 122));
+                e.Row.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.LightSalmon);
             }
             else
             {
-                e.Row.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(144, 238, 144));
+                e.Row.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.LightGreen);
             }
         }
     }
